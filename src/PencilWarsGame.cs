@@ -658,7 +658,10 @@ namespace PencilWars
         private void ChooseBonusPiece()
         {
             if (bonusPiece != null)
+            {
                 bonusPiece.RevertToDefaultTexture();
+                bonusPiece.Points = 1;
+            }
 
             // No opponent pieces left means no bonus candidate. This return also keeps the loop
             // below from spinning forever.

@@ -78,7 +78,7 @@ namespace PencilWars
                 return;
 
             //Update a rectangle around the piece to assist in collision detection
-            textureRectangle = new Rectangle(Position.X, Position.Y, currentTexture.Width, currentTexture.Height);
+            textureRectangle = new Rectangle(Position.X - (currentTexture.Width / 2), Position.Y - (currentTexture.Height / 2), currentTexture.Width, currentTexture.Height);
 
             //Check if the mouse is over the piece
             if (inputHandler.currentMousePosition.X >= Position.X - (currentTexture.Width / 2) &&
@@ -202,8 +202,7 @@ namespace PencilWars
         }
 
         /// <summary>
-        /// Clears power-up flags but not boostAmount, so a later launch keeps any boost multiplier
-        /// last applied.
+        /// Clears power-up flags and the boost multiplier, so a later launch starts unboosted.
         /// </summary>
         public void Reset()
         {
@@ -218,6 +217,7 @@ namespace PencilWars
             constantVelocity = false;
             boostEnabled = false;
             noCollision = false;
+            boostAmount = 1;
         }
 
         public void ApplyPowerup(Powerup powerup)
