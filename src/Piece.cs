@@ -90,6 +90,7 @@ namespace PencilWars
                 if (!inputHandler.isLMBDown && inputHandler.previousMouseState.LeftButton == ButtonState.Pressed)
                 {
                     //Left mouse button released over the piece, piece clicked
+                    wasClickedOn = false;
                     if (Clicked != null)
                         Clicked(this, new EventArgs());
                 }
