@@ -67,17 +67,15 @@ namespace PencilWars.Tests
             Piece clicked = Pieces1[0], piece = Pieces1[1];
             Click(clicked);   // a click without a drag arms nothing
 
-            Fling(piece, 30, 60);
+            // 2 * (25, 50) px / 100 ms, over a 16-ms frame
+            Fling(piece, 25, 50);
             Assert.Equal(GameState.GamePlaying, Match.State);
-            Point first = piece.Position - new Point(100, Row(1));
-            Assert.True(first.X > 0 && first.Y == 2 * first.X + 1, first.ToString());
-            Point before = piece.Position;
+            Assert.Equal(new Point(100 + 8, Row(1) + 16), piece.Position);
             for (int i = 0; i < 10; ++i)
-            {
-                before = piece.Position;
                 Frame(0, 0, false);
-            }
-            Assert.True(piece.Position.Y - before.Y < first.Y);
+            Point before = piece.Position;
+            Frame(0, 0, false);
+            Assert.True(piece.Position.Y - before.Y < 16);
 
             Settle();
             Assert.False(piece.Visible);
@@ -238,7 +236,6 @@ namespace PencilWars.Tests
             AudioManager.PlaySound("NoSuchSound");
             AudioManager.StopSound("NoSuchSound");
             Assert.Null(AudioManager.Instance["NoSuchSound"]);
-            other.IsLooped = looped.IsLooped = false;
         }
 
         [Fact]
