@@ -203,6 +203,9 @@ namespace PencilWars
                     if (Line.Visible && Line.isDrawing) Line.Instance.AddPointToLine(new Vector2(input.currentMousePosition.X, input.currentMousePosition.Y));
                     break;
                 case GameState.GamePlaying:
+                    // No powerup button works during the shot or after it ends the game.
+                    DisablePowerUps();
+
                     // MovePiece returns true only once the active piece has stopped moving. The
                     // turn is scored and handed over only then.
                     if (MovePiece(ref activePiece, gameTime))
@@ -360,7 +363,7 @@ namespace PencilWars
             {
                 currentPlayer.Pieces[numPieces - currentPlayer.PiecesLeft].Position = input.currentMousePosition;
             }
-            else if (!input.isLMBDown && input.previousMouseState.LeftButton == ButtonState.Pressed)
+            else if (!input.isLMBDown && input.previousMouseState.LeftButton == ButtonState.Pressed && currentPlayer.Pieces[numPieces - currentPlayer.PiecesLeft].Visible)
             {
                 AudioManager.PlaySound("Draw");
                 currentPlayer.PiecesLeft -= 1;

@@ -128,6 +128,9 @@ namespace PencilWars
                     //Bounce the piece off the bounds when boosted, otherwise stop it
                     if (boostEnabled)
                     {
+                        // A bounce ends Accuracy's constant speed, so drag still stops the piece.
+                        constantVelocity = false;
+
                         // Only the axis that left the bounds is reversed, so a corner hit reverses
                         // both. The piece keeps its old position this frame.
                         if (newPosition.X < CollisionDetection.GameplayBounds.Left ||

@@ -42,6 +42,8 @@ namespace PencilWars.Tests
             Screen.ResetGame();
             Click(450, 300);   // the rival's half
             Click(100, 50);    // the header
+            Frame(100, 50, true);
+            Frame(100, 300, false);   // pressed in the header, released in the half
             Assert.Equal(10, Match.players[0].PiecesLeft);
             Assert.DoesNotContain(Pieces1, p => p.Visible);
 
@@ -76,6 +78,7 @@ namespace PencilWars.Tests
             Point before = piece.Position;
             Frame(0, 0, false);
             Assert.True(piece.Position.Y - before.Y < 16);
+            Click(accuracy1);   // no power-up while the piece moves
 
             Settle();
             Assert.False(piece.Visible);
@@ -163,6 +166,15 @@ namespace PencilWars.Tests
             Assert.True(leftmost < 100 && piece.Position.X > leftmost + 50);
             Assert.False(Pieces1[3].Visible);
             Assert.Equal(points, Match.players[1].Score);
+
+            // Accuracy and Breakthrough on one piece: it still stops and the shot ends.
+            Click(accuracy1);
+            Click(Pieces1[0]);
+            Click(breakthrough1);
+            Click(Pieces1[0]);
+            Fling(Pieces1[0], 50, 0);
+            Settle();
+            Assert.Equal(GameState.PlayerTwoTurn, Match.State);
         }
 
         [Fact]
@@ -199,8 +211,9 @@ namespace PencilWars.Tests
             }
             Assert.Equal(GameState.GameOver, Match.State);
             Assert.Equal(0, Match.players[1].PiecesLeft);
+            Click(accuracy2);   // no power-up after the match ends
 
-            for (int i = 0; i < 60; ++i)
+            for (int i = 0; i < 58; ++i)
                 Frame(0, 0, false);
             Assert.Equal(GameState.GameOver, Match.State);
             for (int i = 0; i < 5; ++i)
