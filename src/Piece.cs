@@ -237,34 +237,29 @@ namespace PencilWars
             switch (powerup.Type)
             {
                 case PowerupType.Bonus:
-                    BonusPowerup t1 = powerup as BonusPowerup;
+                    BonusPowerup bonus = powerup as BonusPowerup;
                     if (powerup != null)
                     {
-                        Points = t1.Points;
+                        Points = bonus.Points;
                     }
                     break;
                 case PowerupType.Accuracy:
-                    AccuracyPowerup t2 = powerup as AccuracyPowerup;
+                    AccuracyPowerup accuracy = powerup as AccuracyPowerup;
                     if (powerup != null)
                     {
-                        constantVelocity = t2.constantVelocity;
+                        constantVelocity = accuracy.constantVelocity;
                     }
                     break;
                 case PowerupType.Breakthrough:
-                    BreakthroughPowerup t3 = powerup as BreakthroughPowerup;
+                    BreakthroughPowerup breakthrough = powerup as BreakthroughPowerup;
                     if (powerup != null)
                     {
-                        boostEnabled = t3.boostEnabled;
-                        boostAmount = t3.boostAmount;
-                        noCollision = t3.noCollision;
+                        boostEnabled = breakthrough.boostEnabled;
+                        boostAmount = breakthrough.boostAmount;
+                        noCollision = breakthrough.noCollision;
                     }
                     break;
                 case PowerupType.Growth:
-                    SizePowerup t4 = powerup as SizePowerup;
-                    if (powerup != null)
-                    {
-
-                    }
                     break;
                 case PowerupType.None:
                     break;
