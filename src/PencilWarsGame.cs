@@ -677,11 +677,10 @@ namespace PencilWars
             {
                 // Picks at random among the ten pieces until a visible one is found. The bonus
                 // texture is reverted above before the new one is marked.
-                bonusPiece = (currentPlayer.Owner == Owner.Player1 ? players[1].Pieces : players[0].Pieces)[ranGenerator.Next(0,10)];
+                bonusPiece = (currentPlayer.Owner == Owner.Player1 ? players[1].Pieces : players[0].Pieces)[ranGenerator.Next(0, numPieces)];
             } while (!bonusPiece.Visible);
 
-            Powerup pwrUp = new BonusPowerup();
-            bonusPiece.ApplyPowerup(pwrUp);
+            bonusPiece.ApplyPowerup(new BonusPowerup());
         }
 
         public bool DidPlayerWin()
