@@ -33,13 +33,13 @@ namespace PencilWars.Tests
     }
 
     /// <summary>
-    /// Runs the tests in the order of their names, so the start is seen before any test plays.
+    /// Runs the tests in the order they stand in the file, so the start is seen before any test plays.
     /// </summary>
-    public class ByName : ITestCaseOrderer
+    public class InFileOrder : ITestCaseOrderer
     {
         public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
         {
-            return testCases.OrderBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
+            return testCases.OrderBy(t => t.TestMethod.Method.ToRuntimeMethod().MetadataToken);
         }
     }
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace PencilWars.Tests
 {
-    [TestCaseOrderer("PencilWars.Tests.ByName", "PencilWars.Tests")]
+    [TestCaseOrderer("PencilWars.Tests.InFileOrder", "PencilWars.Tests")]
     public class GameTests : PlayTest
     {
         // The centres of the power-up buttons.
@@ -20,7 +20,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job1_StartsInSetupWithPlayerOneToPlace()
+        public void StartsInSetupWithPlayerOneToPlace()
         {
             Assert.Equal(GameState.GameSetup, Match.State);
             foreach (Player player in Match.players)
@@ -37,7 +37,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job2_EachPlayerPlacesTenPiecesInTheirOwnHalf()
+        public void EachPlayerPlacesTenPiecesInTheirOwnHalf()
         {
             Screen.ResetGame();
             Click(450, 300);   // the rival's half
@@ -63,7 +63,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job3_AFlungPieceMovesAsDraggedSlowsAndLeavesTheBoard()
+        public void AFlungPieceMovesAsDraggedSlowsAndLeavesTheBoard()
         {
             PlaceAll();
             Piece clicked = Pieces1[0], piece = Pieces1[1];
@@ -89,7 +89,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job4_AHitRemovesTheRivalPieceAndScoresItsPoints()
+        public void AHitRemovesTheRivalPieceAndScoresItsPoints()
         {
             PlaceAll();
             int bonus = Pieces2.FindIndex(p => p.Points == 5);
@@ -111,7 +111,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job5_AccuracyKeepsSpeedAndItsLastUseDisablesTheButton()
+        public void AccuracyKeepsSpeedAndItsLastUseDisablesTheButton()
         {
             PlaceAll();
             Click(accuracy1);
@@ -143,7 +143,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job5_BreakthroughDoublesSpeedBouncesAndPassesThroughPieces()
+        public void BreakthroughDoublesSpeedBouncesAndPassesThroughPieces()
         {
             PlaceAll();
             Fling(Pieces1[9], 0, -25);
@@ -178,7 +178,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job5_SizeHitsAPieceThePlainPieceMisses()
+        public void SizeHitsAPieceThePlainPieceMisses()
         {
             // Player 2's pieces sit a row lower, so a piece flung along row 0 passes 45 px from one.
             PlaceAll(45);
@@ -197,7 +197,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job6_TheMatchEndsWhenASideHasNoPiecesAndANewOneStarts()
+        public void TheMatchEndsWhenASideHasNoPiecesAndANewOneStarts()
         {
             PlaceAll();
             Click(accuracy1);
@@ -225,7 +225,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job7_AudioManagerPlaysStopsPausesAndResumes()
+        public void AudioManagerPlaysStopsPausesAndResumes()
         {
             AudioManager.PlaySound("Laser1");
             Assert.Equal(SoundState.Playing, AudioManager.Instance["Laser1"].State);
@@ -252,7 +252,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job8_NoBoostLeftAfterANewMatch()
+        public void NoBoostLeftAfterANewMatch()
         {
             PlaceAll();
             Click(breakthrough1);
@@ -264,7 +264,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job8_TheCollisionBoxIsCentredOnALargePiece()
+        public void TheCollisionBoxIsCentredOnALargePiece()
         {
             PlaceAll();
             Click(size1);
@@ -275,7 +275,7 @@ namespace PencilWars.Tests
         }
 
         [Fact]
-        public void Job8_TheOldBonusPieceIsWorthOneAgain()
+        public void TheOldBonusPieceIsWorthOneAgain()
         {
             PlaceAll();
             Piece bonus = Pieces2.Single(p => p.Points == 5);
